@@ -355,7 +355,7 @@ public class BaseCharacterController : MonoBehaviour
 		// health or toggles the hit box afterward. It also clamps health to 0.
 		if (currentHealth <= 0)
 		{
-			deathManager.ThisDead(transform);
+			deathManager.ThisDead(transform, false, 0);
 			damager.enabled = false;
 			currentHealth = 0;
 			CancelInvoke("Regen");

@@ -1,0 +1,32 @@
+/*
+ * Stand-in for the Google Mobile Ads plug-in (GoogleMobileAds.Api), a plain ad service: a loaded
+ * interstitial prints a line when shown and must be loaded again.
+ */
+using System;
+
+namespace GoogleMobileAds.Api
+{
+    public class AdRequest
+    {
+        public class Builder
+        {
+            public AdRequest Build() { return new AdRequest(); }
+        }
+    }
+
+    public class InterstitialAd
+    {
+        string adUnitId;
+        bool loaded;
+
+        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+        public void LoadAd(AdRequest request) { loaded = true; }
+        public bool IsLoaded() { return loaded; }
+
+        public void Show()
+        {
+            Console.WriteLine("Interstitial ad shown: " + adUnitId);
+            loaded = false;
+        }
+    }
+}
