@@ -1,7 +1,8 @@
 /*
  * Stand-in for the Unity engine's Animator (UnityEngine.Animator, StateMachineBehaviour),
  * table-driven: the host lists each animator's states (name, tag, length, at most one animation
- * event) and its entry state with the behaviours on it. Parameters are only stored.
+ * event, whether it switches its object off at its end) and its entry state with the behaviours
+ * on it. Parameters are only stored.
  */
 using System.Collections.Generic;
 
@@ -11,6 +12,8 @@ namespace UnityEngine
     {
         public string name, tag, eventName;
         public float length, eventTime;
+        /// <summary>The clip switches its object off when it ends.</summary>
+        public bool deactivates;
     }
 
     public struct AnimatorStateInfo
@@ -80,7 +83,13 @@ namespace UnityEngine
                 eventSent = true;
                 Engine.SendMessage(gameObject, s.eventName);
             }
-            if (s.length > 0 && stateTime >= s.length && current == s)
+            if (s.length > 0 && stateTime >= s.length && current == s && s.deactivates)
+            {
+                current = null;
+                stateTime = 0;
+                gameObject.SetActive(false);
+            }
+            else if (s.length > 0 && stateTime >= s.length && current == s)
                 Enter(entry);
         }
     }

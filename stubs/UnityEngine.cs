@@ -86,6 +86,11 @@ namespace UnityEngine
             return default(T);
         }
 
+        public T[] GetComponents<T>()
+        {
+            return components.FindAll(c => c is T && !c.destroyed).ConvertAll(c => (T)(object)c).ToArray();
+        }
+
         /// <summary>This object first, then its active children depth first.</summary>
         public T GetComponentInChildren<T>()
         {

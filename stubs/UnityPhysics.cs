@@ -156,18 +156,22 @@ namespace UnityEngine.AI
     public class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f, radius = 0.5f, height = 2;
-        public Vector3 destination;
+        Vector3 target;
+        bool hasPath;
+
+        public Vector3 destination { get { return hasPath ? target : transform.position; } set { SetDestination(value); } }
 
         public bool SetDestination(Vector3 target)
         {
-            destination = target;
+            this.target = target;
+            hasPath = true;
             return true;
         }
 
         internal void Walk()
         {
             Vector3 d = destination - transform.position;
-            if (d.magnitude < 0.001f)
+            if (!hasPath || d.magnitude < 0.001f)
                 return;
             transform.position = Vector3.MoveTowards(transform.position, destination, speed * Time.deltaTime);
             if (new Vector3(d.x, 0, d.z).sqrMagnitude > 0.0001f)
