@@ -18,7 +18,7 @@ public static class Host
 
     public static void Main(string[] args)
     {
-        Load(Path.Combine(Directory.GetCurrentDirectory(), "game.prefs"), Array.IndexOf(args, "--from-notification") >= 0);
+        Load(Path.Combine(Directory.GetCurrentDirectory(), "game.prefs"), Array.IndexOf(args, "--from-notification") >= 0, Environment.TickCount);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -29,9 +29,9 @@ public static class Host
     }
 
     /// <summary>A launch: the saved values, the scene, and its first frame.</summary>
-    public static void Load(string prefsPath, bool fromNotification)
+    public static void Load(string prefsPath, bool fromNotification, int seed = 1)
     {
-        Engine.Reset();
+        Engine.Reset(seed);
         PlayerPrefs.Load(prefsPath);
         SimpleInput.Reset();
         NotificationManager.scheduled.Clear();
@@ -87,6 +87,8 @@ public static class Host
         object[] args = new object[parameters.Length];
         for (int i = 0; i < args.Length; i++)
             args[i] = Convert.ChangeType(args.Length < count ? line.Substring(words[0].Length).Trim() : words[i + 1], parameters[i].ParameterType, invariant);
+        if (Scene.controls.ContainsKey(words[0]))
+            Scene.controls[words[0]](Convert.ToString(args[0], invariant));
         method.Invoke(target, args);
     }
 

@@ -12,6 +12,8 @@ public static class Scene
 {
     public static Transform canvas;
     public static List<Transform> characters = new List<Transform>();
+    /// <summary>The UI controls' own part of a click, as wired in the editor: the control takes the value it passes on.</summary>
+    public static Dictionary<string, Action<string>> controls = new Dictionary<string, Action<string>>();
 
     static GameObject Make(string name, Transform parent = null, Vector3 position = default(Vector3), bool active = true, string tag = "Untagged")
     {
@@ -292,5 +294,19 @@ public static class Scene
             o.qualityToggles = qualityToggles;
         });
         startManager.randomNames = names;
+
+        controls["OptionsManager.ToggleMinimap"] = a => minimapToggle.isOn = bool.Parse(a);
+        controls["OptionsManager.ToggleFPS"] = a => fpsToggle.isOn = bool.Parse(a);
+        controls["OptionsManager.ChangeSoundVolume"] = a => volumeSlider.value = float.Parse(a, System.Globalization.CultureInfo.InvariantCulture);
+        controls["OptionsManager.ToggleQuality"] = a =>
+        {
+            foreach (Toggle t in qualityToggles)
+                t.isOn = false;
+            qualityToggles[int.Parse(a)].isOn = true;
+        };
+        controls["PlayerManager.SetPlayerName"] = a => playerNameInput.text = a;
+        controls["PlayerManager.SetComp0Name"] = a => compInputs[0].text = a;
+        controls["PlayerManager.SetComp1Name"] = a => compInputs[1].text = a;
+        controls["PlayerManager.AddBonusGold"] = a => bonusGold.SetActive(false);
     }
 }

@@ -168,12 +168,14 @@ namespace UnityEngine.AI
             return true;
         }
 
+        /// <summary>One step along the ground toward the destination.</summary>
         internal void Walk()
         {
             Vector3 d = destination - transform.position;
+            d.y = 0;
             if (!hasPath || d.magnitude < 0.001f)
                 return;
-            transform.position = Vector3.MoveTowards(transform.position, destination, speed * Time.deltaTime);
+            transform.position = Vector3.MoveTowards(transform.position, transform.position + d, speed * Time.deltaTime);
             if (new Vector3(d.x, 0, d.z).sqrMagnitude > 0.0001f)
                 transform.rotation = Quaternion.LookRotation(new Vector3(d.x, 0, d.z));
         }
