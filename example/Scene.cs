@@ -207,11 +207,14 @@ public static class Scene
         archer.canRangedAttack = true;
         archer.canMeleeAttack = false;
         archer.projectilePrefab = projectile;
+        archer.friends.Add("Wolf");
         Make("Ranged", archer.transform, new Vector3(0, 1.5f, 0.6f));
         Enemy[] wild = { MakeEnemy("Wolf", new Vector3(-3, 0, 25), enemies.transform, Enemy.Types.Brave, 100, 8, 8, 8, 10),
             MakeEnemy("Wolf", new Vector3(3, 0, 27), enemies.transform, Enemy.Types.Brave, 100, 8, 8, 8, 10),
             MakeEnemy("Deer", new Vector3(-20, 0, 10), enemies.transform, Enemy.Types.Coward, 50, 0, 9, 12, 12), archer,
             MakeEnemy("Bear", new Vector3(0, 0, 200), enemies.transform, Enemy.Types.Brave, 300, 15, 7, 10, 10) };
+        wild[0].friends.Add("Archer");
+        wild[1].friends.Add("Archer");
 
         // StartManager before the GameController, so the defaults are written before the managers read them.
         StartManager startManager = Add<StartManager>(Make("StartManager"), s =>
