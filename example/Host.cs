@@ -18,7 +18,7 @@ public static class Host
 
     public static void Main(string[] args)
     {
-        Load(Path.Combine(Directory.GetCurrentDirectory(), "game.prefs"), Array.IndexOf(args, "--from-notification") >= 0, Environment.TickCount);
+        Load(Path.Combine(Directory.GetCurrentDirectory(), "game.prefs"), Array.IndexOf(args, "--from-notification") >= 0);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
