@@ -303,6 +303,10 @@ public class GameTests : IDisposable
         Assert.True(!Shows("Minimap") && !Shows("FpsText: 50 FPS") && Shows("QualityLow: on (locked)") && Shows("QualityHigh: off"));
         Assert.Equal(0.7f, AudioListener.volume, 3);
         Assert.Equal(0, QualitySettings.GetQualityLevel());
+        File.Delete(prefs);
+        Run("OptionsManager.ToggleMinimap False", "OptionsManager.ToggleFPS False", "OptionsManager.ToggleQuality 0");
+        Assert.False(File.Exists(prefs));
+        Run("OptionsManager.ChangeSoundVolume 7");
         Relaunch();
         Start();
         Assert.True(Shows("MinimapToggle: off") && !Shows("Minimap") && Shows("VolumeSlider: 7") && Shows("QualityLow: on (locked)") && Shows("QualityHigh: off"));
