@@ -55,7 +55,7 @@ public static class Scene
     {
         GameObject g = Make(name, parent, position, true, type == Enemy.Types.Companion ? "Companion" : "Enemy");
         Add<NavMeshAgent>(g);
-        Animator animator = Add<Animator>(g, a =>
+        Add<Animator>(g, a =>
         {
             a.entry = "Idle";
             a.states.AddRange(new[] { State("Idle", "Can Hit"), State("Melee1", null, 1f, "MeleeAttack", 0.5f), State("Melee2", null, 1.2f, "MeleeAttack", 0.6f),

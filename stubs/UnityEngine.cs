@@ -236,9 +236,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
@@ -287,7 +285,7 @@ namespace UnityEngine
                     if (!g.woken && g.activeInHierarchy)
                         WakeObject(g);
             }
-            foreach (MonoBehaviour b in Live())
+            foreach (MonoBehaviour b in Live<MonoBehaviour>())
                 if (!b.started)
                 {
                     b.started = true;
@@ -322,11 +320,9 @@ namespace UnityEngine
                         yield return b;
         }
 
-        static IEnumerable<MonoBehaviour> Live() { return Live<MonoBehaviour>(); }
-
         static void Send(string message)
         {
-            foreach (MonoBehaviour b in Live())
+            foreach (MonoBehaviour b in Live<MonoBehaviour>())
                 if (b.started && b.isEnabled && b.gameObject.activeInHierarchy)
                     Call(b, message);
         }
