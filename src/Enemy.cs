@@ -197,7 +197,7 @@ public class Enemy : MonoBehaviour {
                 if (healthSlider)
                     healthSlider.SetSliderValue(currentHealth / maxHealth);
 
-                if (runLowHealth && currentHealth / maxHealth > healthPercentToFlee && state == States.Flee && HasTargetToAttack()) {
+                if (runLowHealth && type != Types.Coward && currentHealth / maxHealth > healthPercentToFlee && state == States.Flee && HasTargetToAttack()) {
                     FindTargetAttackedMe();
                     StartChase();
                 }
@@ -500,7 +500,7 @@ public class Enemy : MonoBehaviour {
                     }
                 }
                 else if (type == Types.Brave) {
-                    if (state != States.Chase && state != States.Attack) {
+                    if (state != States.Chase && state != States.Attack && (state != States.Flee || currentHealth / maxHealth > healthPercentToFlee)) {
                         SetNewTarget(obje);
                         StartChase();
                     }

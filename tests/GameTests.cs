@@ -180,6 +180,21 @@ public class GameTests : IDisposable
         Run("wait 0.1");
         Assert.Equal(2, Character("Deer").GetComponent<Animator>().GetInteger("State"));
         Assert.Equal(9, Character("Deer").GetComponent<UnityEngine.AI.NavMeshAgent>().speed);
+
+        // One that also flees at low health keeps fleeing once it has regenerated above that.
+        Enemy("Companion0").friends.Add("Deer");
+        Enemy("Companion1").friends.Add("Deer");
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        typeof(Enemy).GetField("runLowHealth", flags).SetValue(Enemy("Deer"), true);
+        typeof(Enemy).GetField("healthPercentToFlee", flags).SetValue(Enemy("Deer"), 0.3f);
+        Enemy("Deer").GetDamage(36, global::Enemy.Types.Brave, Player);
+        for (int i = 0; i < 100; i++)
+        {
+            Player.position = Character("Deer").position + new Vector3(5, 0, 0);
+            Run("wait 0.1");
+        }
+        Assert.True((float)typeof(Enemy).GetField("currentHealth", flags).GetValue(Enemy("Deer")) > 15);
+        Assert.Equal("Flee", typeof(Enemy).GetField("state", flags).GetValue(Enemy("Deer")).ToString());
     }
 
     [Fact]
