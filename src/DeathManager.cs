@@ -91,27 +91,26 @@ public class DeathManager : MonoBehaviour {
         activeEnemies.Remove( e );
     }
     /// <summary>
-    /// t is the character that died, and f becomes the value of its gold drop. When killedPlayer is
-    /// true, the quest counter receives the dead object's name, so quest matching depends on that
-    /// name.
+    /// t is the character that died, and f becomes the value of its gold drop. When killedByPlayer
+    /// is true, the quest counter receives the dead object's name, so quest matching depends on
+    /// that name.
     /// </summary>
-    public void ThisDead(Transform t, bool killedPlayer, float f ) {
-        Transform playerTransform = t;
-        if( playerTransform.CompareTag("Player")) {
+    public void ThisDead(Transform t, bool killedByPlayer, float f ) {
+        if( t.CompareTag("Player")) {
             companions[0].CompanionStop();
             companions[1].CompanionStop();
             Invoke( "EnableDeathScreen", 3f );
             GetComponent<PanelManager>().PlayerDead();
         }
-        sliderEnabler.EnemyDead( playerTransform );
-        if( killedPlayer ) {
-            questManager.KilledEnemy( playerTransform.name );
+        sliderEnabler.EnemyDead( t );
+        if( killedByPlayer ) {
+            questManager.KilledEnemy( t.name );
             SpawnGold( t.position, f );
         }
         // Every enemy added through AddThis is told which character died, including when it was
         // the player.
         for( int i = 0; i < activeEnemies.Count; i++ ) {
-            activeEnemies[i].ThisEnemyDead( playerTransform );
+            activeEnemies[i].ThisEnemyDead( t );
         }
     }
     private void EnableDeathScreen() {
