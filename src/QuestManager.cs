@@ -30,7 +30,7 @@ public class QuestManager : MonoBehaviour
 
     private PlayerManager playerManager;
 
-    private int questCoount;
+    private int questCount;
     private int countPerQuest = 2;
 
     public Animator animQuest;
@@ -71,8 +71,8 @@ public class QuestManager : MonoBehaviour
                 activeProgress = 0;
                 SetQuestDetails();
             } else {
-                questProgress.text = "( "+ activeProgress + " / "+questCoount+" )";
-                questCounterFrame.text = "(" + activeProgress + "/" + questCoount + ")";
+                questProgress.text = "( "+ activeProgress + " / "+questCount+" )";
+                questCounterFrame.text = "(" + activeProgress + "/" + questCount + ")";
             }
             sounder.PlayOneShot( questSound );
         }
@@ -86,10 +86,10 @@ public class QuestManager : MonoBehaviour
         // The base is (activeQuest + 1) × 50, scaled by a random 0.7–1.3 and truncated, so
         // activeQuest 4 gives 175 to 325.
         prizeGold = RandomizeNumber((activeQuest + 1) * prizeGoldMultipler);
-        questCoount = countPerQuest * currentQuestMultipler;
+        questCount = countPerQuest * currentQuestMultipler;
         questImage.sprite = quest.image;
-        questProgress.text = "( " + activeProgress + " / " + questCoount + " )";
-        questCounterFrame.text = "(" + activeProgress + "/" + questCoount + ")";
+        questProgress.text = "( " + activeProgress + " / " + questCount + " )";
+        questCounterFrame.text = "(" + activeProgress + "/" + questCount + ")";
         questGold.text = prizeGold.ToString();
     }
 
