@@ -52,11 +52,11 @@ public class AdsManager : MonoBehaviour {
             yield return new WaitForSeconds(300);
 
             if (PlayerPrefs.GetInt("PlayerLevel") > 1)
-                ShowInsterstitial();
+                ShowInterstitial();
         }
     }
 
-    void ShowInsterstitial() {
+    void ShowInterstitial() {
         if (interstitial.IsLoaded()) {
             interstitial.Show();
             Invoke("RequestInterstitial", 3);
@@ -70,7 +70,7 @@ public class AdsManager : MonoBehaviour {
     public void ShowDeadAds() {
         if (PlayerPrefs.GetInt("PlayerLevel") > 1) {
             StopCoroutine("Show");
-            ShowInsterstitial();
+            ShowInterstitial();
         }
     }
 
