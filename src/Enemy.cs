@@ -640,14 +640,14 @@ public class Enemy : MonoBehaviour {
 
     private void FindTargetAttackedMe() {
         Transform transFind = currentTarget;
-        float distShortestCorner = Mathf.Infinity;
+        float shortestDistance = Mathf.Infinity;
         Vector3 position = transform.position;
 
         for (int i = 0; i < braveEnemies.Count; i++) {
             float dist = Vector3.Distance(braveEnemies[i].position, position);
-            if (dist < distShortestCorner) {
+            if (dist < shortestDistance) {
                 transFind = braveEnemies[i];
-                distShortestCorner = dist;
+                shortestDistance = dist;
             }
         }
 
