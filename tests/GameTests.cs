@@ -6,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>The jobs, each through the scene that the example builds and the commands it takes.</summary>
+/// <summary>The game's features, each through the scene that the example builds and the commands it takes.</summary>
 public class GameTests : IDisposable
 {
     string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
